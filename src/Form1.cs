@@ -250,7 +250,7 @@ namespace WindowsApplication1
             var Resultado = post(TextBox3.Text, TextBox4.Text);
             if (Operators.CompareString(Resultado, null, false) != 0)
             {
-                BytesCert = Encoding.ASCII.GetBytes(Resultado);
+                BytesCert = Convert.FromBase64String(Resultado);
                 var coleccion = new X509Certificate2Collection();
                 byte[] rawData;
                 string ruta = "";
@@ -282,7 +282,7 @@ namespace WindowsApplication1
                 try
                 {
                     var oid = new Guid("884E2046-217D-11DA-B2A4-000E7BBB2B09");
-                    var certenroll2 = (CERTENROLLLib.CX509Enrollment)Activator.CreateInstance(Type.GetTypeFromCLSID(oid));
+                    var certenroll2 = new CERTENROLLLib.CX509Enrollment();
                     var enroll = Convert.ToBase64String(rawData);
                     certenroll2.Initialize(CERTENROLLLib.X509CertificateEnrollmentContext.ContextUser);
                     certenroll2.InstallResponse(CERTENROLLLib.InstallResponseRestrictionFlags.AllowUntrustedRoot, enroll, CERTENROLLLib.EncodingType.XCN_CRYPT_STRING_BASE64, 1.ToString());
@@ -316,14 +316,8 @@ namespace WindowsApplication1
             string line;
             StreamReader sr;
             string certb64 = null;
-            var urlcert = "https://apus.cert.fnmt.es/appsUsuario/descarga/descargarCert?APLICACION=clase2&BRWTYPE=N&VBSCRIPT=0&NIF=" + nif + "&COD_SOLI=" + codsol + "&peticion=Enviar+petición";
-            WebBrowser1.Navigate(urlcert);
-            while (WebBrowser1.ReadyState != WebBrowserReadyState.Complete)
-            {
-                System.Windows.Forms.Application.DoEvents();
-            }
-
-            sr = new StreamReader(WebBrowser1.DocumentStream, Encoding.GetEncoding(28591));
+            var urlcert = (Environment.GetEnvironmentVariable("FNMT_URL") ?? "https://apus.cert.fnmt.es") + "/appsUsuario/descarga/descargarCert?APLICACION=clase2&BRWTYPE=N&VBSCRIPT=0&NIF=" + nif + "&COD_SOLI=" + codsol + "&peticion=Enviar+petición";
+            sr = new StreamReader(new System.Net.WebClient().OpenRead(urlcert), Encoding.GetEncoding(28591));
             line = sr.ReadLine();
             while (line is object)
             {
