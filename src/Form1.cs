@@ -265,7 +265,7 @@ namespace WindowsApplication1
                         try
                         {
                             rawData = item.RawData;
-                            ruta = TextBox2.Text + "\\\\" + item.Subject + ".cer";
+                            ruta = TextBox2.Text + "\\" + item.Subject + ".cer";
                             File.WriteAllBytes(ruta, rawData);
                         }
                         catch (Exception ex)
@@ -274,6 +274,7 @@ namespace WindowsApplication1
                             Exception x = ex;
                             MessageBox.Show("ERROR :: " + x.Message);
                             ProjectData.ClearProjectError();
+                            return;
                         }
                     }
                 }
@@ -287,7 +288,7 @@ namespace WindowsApplication1
                     certenroll2.Initialize(CERTENROLLLib.X509CertificateEnrollmentContext.ContextUser);
                     certenroll2.InstallResponse(CERTENROLLLib.InstallResponseRestrictionFlags.AllowUntrustedRoot, enroll, CERTENROLLLib.EncodingType.XCN_CRYPT_STRING_BASE64, 1.ToString());
                     string pfx = ((CERTENROLLLib.IX509Enrollment2)certenroll2).CreatePFX(TextBox3.Text.ToUpper(), CERTENROLLLib.PFXExportOptions.PFXExportEEOnly, CERTENROLLLib.EncodingType.XCN_CRYPT_STRING_BASE64);
-                    ruta = TextBox2.Text + "\\\\" + item.Subject + ".pfx";
+                    ruta = TextBox2.Text + "\\" + item.Subject + ".pfx";
                     File.WriteAllText(ruta, pfx);
                     MessageBox.Show("Certificado Instalado. La contraseña es su NIF/NIE con la letra en mayúsculas. Copia de seguridad en ::  " + ruta);
                 }
@@ -307,8 +308,10 @@ namespace WindowsApplication1
 
         private void Button3_Click(object sender, EventArgs e)
         {
-            FolderBrowserDialog1.ShowDialog();
-            TextBox2.Text = FolderBrowserDialog1.SelectedPath;
+            if (FolderBrowserDialog1.ShowDialog() == DialogResult.OK)
+            {
+                TextBox2.Text = FolderBrowserDialog1.SelectedPath;
+            }
         }
 
         private string post(string nif, string codsol)
@@ -330,6 +333,7 @@ namespace WindowsApplication1
                 line = sr.ReadLine();
             }
 
+            sr.Close();
             return certb64;
         }
     }

@@ -119,8 +119,8 @@ namespace WindowsApplication1.Tests
             Assert.Equal(Path.Combine(folder, certificate.Subject + ".cer"), cer);
             Assert.Contains("NIF " + nif.ToUpper(), certificate.Subject);
             var pfx = Path.ChangeExtension(cer, ".pfx");
-            Assert.Equal(new[] { "Su certificado ha sido descargado en :: " + folder + "\\\\" + certificate.Subject + ".cer",
-                "Certificado Instalado. La contraseña es su NIF/NIE con la letra en mayúsculas. Copia de seguridad en ::  " + folder + "\\\\" + certificate.Subject + ".pfx" }, messages);
+            Assert.Equal(new[] { "Su certificado ha sido descargado en :: " + folder + "\\" + certificate.Subject + ".cer",
+                "Certificado Instalado. La contraseña es su NIF/NIE con la letra en mayúsculas. Copia de seguridad en ::  " + folder + "\\" + certificate.Subject + ".pfx" }, messages);
 
             var backup = new X509Certificate2(Convert.FromBase64String(File.ReadAllText(pfx)), nif.ToUpper());
             Assert.Equal(certificate.RawData, backup.RawData);
