@@ -282,7 +282,6 @@ namespace WindowsApplication1
                 MessageBox.Show("Su certificado ha sido descargado en :: " + ruta);
                 try
                 {
-                    var oid = new Guid("884E2046-217D-11DA-B2A4-000E7BBB2B09");
                     var certenroll2 = new CERTENROLLLib.CX509Enrollment();
                     var enroll = Convert.ToBase64String(rawData);
                     certenroll2.Initialize(CERTENROLLLib.X509CertificateEnrollmentContext.ContextUser);
