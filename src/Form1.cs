@@ -246,15 +246,13 @@ namespace WindowsApplication1
 
         private void Button2_Click(object sender, EventArgs e)
         {
-            byte[] BytesCert;
             var Resultado = post(TextBox3.Text, TextBox4.Text);
             if (Operators.CompareString(Resultado, null, false) != 0)
             {
-                BytesCert = Convert.FromBase64String(Resultado);
+                var BytesCert = Convert.FromBase64String(Resultado);
                 var coleccion = new X509Certificate2Collection();
-                byte[] rawData;
+                byte[] rawData = null;
                 string ruta = "";
-                rawData = null;
                 X509Certificate2 item = null;
                 coleccion.Import(BytesCert);
                 {
@@ -271,8 +269,7 @@ namespace WindowsApplication1
                         catch (Exception ex)
                         {
                             ProjectData.SetProjectError(ex);
-                            Exception x = ex;
-                            MessageBox.Show("ERROR :: " + x.Message);
+                            MessageBox.Show("ERROR :: " + ex.Message);
                             ProjectData.ClearProjectError();
                             return;
                         }
@@ -285,17 +282,16 @@ namespace WindowsApplication1
                     var certenroll2 = new CERTENROLLLib.CX509Enrollment();
                     var enroll = Convert.ToBase64String(rawData);
                     certenroll2.Initialize(CERTENROLLLib.X509CertificateEnrollmentContext.ContextUser);
-                    certenroll2.InstallResponse(CERTENROLLLib.InstallResponseRestrictionFlags.AllowUntrustedRoot, enroll, CERTENROLLLib.EncodingType.XCN_CRYPT_STRING_BASE64, 1.ToString());
-                    string pfx = ((CERTENROLLLib.IX509Enrollment2)certenroll2).CreatePFX(TextBox3.Text.ToUpper(), CERTENROLLLib.PFXExportOptions.PFXExportEEOnly, CERTENROLLLib.EncodingType.XCN_CRYPT_STRING_BASE64);
+                    certenroll2.InstallResponse(CERTENROLLLib.InstallResponseRestrictionFlags.AllowUntrustedRoot, enroll, CERTENROLLLib.EncodingType.XCN_CRYPT_STRING_BASE64, "1");
+                    string pfx = certenroll2.CreatePFX(TextBox3.Text.ToUpper(), CERTENROLLLib.PFXExportOptions.PFXExportEEOnly, CERTENROLLLib.EncodingType.XCN_CRYPT_STRING_BASE64);
                     ruta = TextBox2.Text + "\\" + item.Subject + ".pfx";
                     File.WriteAllText(ruta, pfx);
                     MessageBox.Show("Certificado Instalado. La contraseña es su NIF/NIE con la letra en mayúsculas. Copia de seguridad en ::  " + ruta);
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    ProjectData.SetProjectError(ex2);
-                    Exception x = ex2;
-                    MessageBox.Show("No se encontró la clave privada. Compruebe que el certificado está en el almacén de certificados de su navegador Internet Explorer. Si no estuviera, haga doble click sobre el archivo con extensión .cer que el programa ha dejado en el directorio seleccionado por usted y siga las instrucciones del asistente. Si aún así, el certificado no estuviera en el almacén de certificados deberá solicitar uno nuevo, realizando todos los pasos desde el principio :: " + x.Message);
+                    ProjectData.SetProjectError(ex);
+                    MessageBox.Show("No se encontró la clave privada. Compruebe que el certificado está en el almacén de certificados de su navegador Internet Explorer. Si no estuviera, haga doble click sobre el archivo con extensión .cer que el programa ha dejado en el directorio seleccionado por usted y siga las instrucciones del asistente. Si aún así, el certificado no estuviera en el almacén de certificados deberá solicitar uno nuevo, realizando todos los pasos desde el principio :: " + ex.Message);
                     ProjectData.ClearProjectError();
                 }
             }

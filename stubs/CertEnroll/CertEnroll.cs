@@ -20,12 +20,7 @@ namespace CERTENROLLLib
 
     public enum PFXExportOptions { PFXExportEEOnly = 0 }
 
-    public interface IX509Enrollment2
-    {
-        string CreatePFX(string strPassword, PFXExportOptions ExportOptions, EncodingType Encoding);
-    }
-
-    public class CX509Enrollment : IX509Enrollment2
+    public class CX509Enrollment
     {
         private string store;
         private X509Certificate certificate;
