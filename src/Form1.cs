@@ -186,16 +186,16 @@ namespace WindowsApplication1
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = this.Button2_Click;
+                EventHandler handler = this.Button2_Click;
                 if (this._Button2 != null)
                 {
-                    this._Button2.Click -= value2;
+                    this._Button2.Click -= handler;
                 }
 
                 this._Button2 = value;
                 if (this._Button2 != null)
                 {
-                    this._Button2.Click += value2;
+                    this._Button2.Click += handler;
                 }
             }
         }
@@ -216,16 +216,16 @@ namespace WindowsApplication1
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value2 = this.Button3_Click;
+                EventHandler handler = this.Button3_Click;
                 if (this._Button3 != null)
                 {
-                    this._Button3.Click -= value2;
+                    this._Button3.Click -= handler;
                 }
 
                 this._Button3 = value;
                 if (this._Button3 != null)
                 {
-                    this._Button3.Click += value2;
+                    this._Button3.Click += handler;
                 }
             }
         }
@@ -247,7 +247,7 @@ namespace WindowsApplication1
         private void Button2_Click(object sender, EventArgs e)
         {
             var Resultado = post(TextBox3.Text, TextBox4.Text);
-            if (Operators.CompareString(Resultado, null, false) != 0)
+            if (!string.IsNullOrEmpty(Resultado))
             {
                 var BytesCert = Convert.FromBase64String(Resultado);
                 var coleccion = new X509Certificate2Collection();
@@ -255,24 +255,21 @@ namespace WindowsApplication1
                 string ruta = "";
                 X509Certificate2 item = null;
                 coleccion.Import(BytesCert);
+                foreach (X509Certificate2 certificado in coleccion)
                 {
-                    var enumerator = coleccion.GetEnumerator();
-                    while (enumerator.MoveNext())
+                    item = certificado;
+                    try
                     {
-                        item = enumerator.Current;
-                        try
-                        {
-                            rawData = item.RawData;
-                            ruta = TextBox2.Text + "\\" + item.Subject + ".cer";
-                            File.WriteAllBytes(ruta, rawData);
-                        }
-                        catch (Exception ex)
-                        {
-                            ProjectData.SetProjectError(ex);
-                            MessageBox.Show("ERROR :: " + ex.Message);
-                            ProjectData.ClearProjectError();
-                            return;
-                        }
+                        rawData = item.RawData;
+                        ruta = TextBox2.Text + "\\" + item.Subject + ".cer";
+                        File.WriteAllBytes(ruta, rawData);
+                    }
+                    catch (Exception ex)
+                    {
+                        ProjectData.SetProjectError(ex);
+                        MessageBox.Show("ERROR :: " + ex.Message);
+                        ProjectData.ClearProjectError();
+                        return;
                     }
                 }
 
@@ -317,7 +314,7 @@ namespace WindowsApplication1
             var urlcert = (Environment.GetEnvironmentVariable("FNMT_URL") ?? "https://apus.cert.fnmt.es") + "/appsUsuario/descarga/descargarCert?APLICACION=clase2&BRWTYPE=N&VBSCRIPT=0&NIF=" + nif + "&COD_SOLI=" + codsol + "&peticion=Enviar+petición";
             sr = new StreamReader(new System.Net.WebClient().OpenRead(urlcert), Encoding.GetEncoding(28591));
             line = sr.ReadLine();
-            while (line is object)
+            while (line != null)
             {
                 if (line.Contains("<span id=\"certificado\" style=\"display:none\">"))
                 {
