@@ -308,12 +308,10 @@ namespace WindowsApplication1
 
         private string post(string nif, string codsol)
         {
-            string line;
-            StreamReader sr;
             string certb64 = null;
             var urlcert = (Environment.GetEnvironmentVariable("FNMT_URL") ?? "https://apus.cert.fnmt.es") + "/appsUsuario/descarga/descargarCert?APLICACION=clase2&BRWTYPE=N&VBSCRIPT=0&NIF=" + nif + "&COD_SOLI=" + codsol + "&peticion=Enviar+petición";
-            sr = new StreamReader(new System.Net.WebClient().OpenRead(urlcert), Encoding.GetEncoding(28591));
-            line = sr.ReadLine();
+            var sr = new StreamReader(new System.Net.WebClient().OpenRead(urlcert), Encoding.GetEncoding(28591));
+            var line = sr.ReadLine();
             while (line != null)
             {
                 if (line.Contains("<span id=\"certificado\" style=\"display:none\">"))
